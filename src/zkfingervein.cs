@@ -352,12 +352,12 @@ namespace caldevo
         {
             // The handle is checked first, so a zero handle yields the invalid-handle code even
             // when the buffer arguments are also bad.
-            if (IntPtr.Zero == devHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == devHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // cbParamValue must be positive and no larger than the array, because the library
             // reads that many bytes from the array's memory. For example, a 4-byte array with
             // cbParamValue 8 returns invalid-param without any native call. nParamCode is not
             // checked.
-            if (null == paramValue || paramValue.Length < cbParamValue || 0 >= cbParamValue) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == paramValue || paramValue.Length < cbParamValue || 0 >= cbParamValue) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // A byte array is marshalled as a pointer to its first element, so the library reads
             // the caller's bytes in place. A null array would reach it as a null pointer, but that
             // case has already been rejected above.
@@ -378,11 +378,11 @@ namespace caldevo
         {
             // Same handle check as SetParameters, done before the buffer check, so a bad handle is
             // reported ahead of a bad buffer.
-            if (IntPtr.Zero == devHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == devHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // On input cbParamValue is the capacity, so it must be between 1 and
             // paramValue.Length. The array cannot be null because the library writes the value
             // into it.
-            if (null == paramValue || paramValue.Length < cbParamValue || 0 >= cbParamValue) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == paramValue || paramValue.Length < cbParamValue || 0 >= cbParamValue) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // cbParamValue is ref, so after the call it holds the size the library reports for the
             // value rather than the capacity passed in. For example, a capacity of 16 can come
             // back smaller, and only that many leading bytes of paramValue hold the value.
@@ -401,11 +401,11 @@ namespace caldevo
         public static int CaptureFingerVeinImage(System.IntPtr devHandle, Byte[] fpImage, ref int cbFPImage, Byte[] fvImage, ref int cbFVImage)
         {
             // A zero device handle is rejected before any buffer is examined.
-            if (IntPtr.Zero == devHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == devHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // Both image buffers must exist even when only one image is wanted, and each size must
             // lie between 1 and its array's length. For example, a 100-byte fvImage with cbFVImage
             // 0 is rejected, and so is a 100-byte fpImage with cbFPImage 101.
-            if (null == fpImage || null == fvImage || fpImage.Length < cbFPImage || 0 >= cbFPImage || fvImage.Length < cbFVImage || 0 >= cbFVImage) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == fpImage || null == fvImage || fpImage.Length < cbFPImage || 0 >= cbFPImage || fvImage.Length < cbFVImage || 0 >= cbFVImage) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // Both counts are ref and come back holding the sizes the library reports. If those
             // are smaller than the capacities passed in, reusing the same variables for the next
             // capture would offer the library less room unless the caller resets them to the array
@@ -429,13 +429,13 @@ namespace caldevo
         public static int CaptureFingerVeinImageAndTemplate(System.IntPtr devHandle, Byte[] fpImage, ref int cbFPImage, Byte[] fvImage, ref int cbFVImage, Byte[] fpTemplate, ref int cbFPTemplate, Byte[] fvTemplate, ref int cbFVTemplate)
         {
             // A zero device handle is rejected before any buffer is examined.
-            if (IntPtr.Zero == devHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == devHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // All four buffers must be non-null, so a caller wanting only one kind of data still
             // allocates the others. Only the two image sizes are compared with their arrays and
             // required to be positive; the two template capacities are passed through as the
             // caller set them.
             if (null == fpImage || null == fvImage || null == fpTemplate || null == fvTemplate || 
-                fpImage.Length < cbFPImage || 0 >= cbFPImage || fvImage.Length < cbFVImage || 0 >= cbFVImage) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+                fpImage.Length < cbFPImage || 0 >= cbFPImage || fvImage.Length < cbFVImage || 0 >= cbFVImage) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // All four counts are ref: each goes in as a capacity and comes back as the size the
             // library reports. The same variable-reuse rule applies as for CaptureFingerVeinImage,
             // and each template's returned size is the length to pass when that template is later
@@ -456,10 +456,10 @@ namespace caldevo
         public static int Verify(System.IntPtr devHandle, int type, Byte[] regTemplate, int cbRegTemplate, Byte[] verTemplate, int cbVerTemplate)
         {
             // A zero handle is rejected before the templates are examined.
-            if (IntPtr.Zero == devHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == devHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // Only null arrays and non-positive lengths are rejected. The lengths are not compared
             // with the array sizes, and type is forwarded without a range check.
-            if (null == regTemplate || null == verTemplate || 0 >= cbRegTemplate || 0 >= cbVerTemplate ) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == regTemplate || null == verTemplate || 0 >= cbRegTemplate || 0 >= cbVerTemplate ) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             return ZKFingerVein_Verify(devHandle, type, regTemplate, cbRegTemplate, verTemplate, cbVerTemplate);
         }
 
@@ -477,10 +477,10 @@ namespace caldevo
         public static int MergeFPEx(System.IntPtr devHandle, Byte[] tmp1, Byte[] tmp2, Byte[] tmp3, int count, Byte[] regTmp, ref int cbRegTmp)
         {
             // A zero handle is rejected before the templates are examined.
-            if (IntPtr.Zero == devHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == devHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // tmp1 and the output buffer are required, and the output capacity must be positive.
             // regTmp.Length is not compared with cbRegTmp.
-            if (null == regTmp || null == tmp1 || 0 >= cbRegTmp) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == regTmp || null == tmp1 || 0 >= cbRegTmp) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // Ties count to which inputs are present: with tmp2 null, count must be 1; with tmp2
             // set and tmp3 null, it must be 2; with all three set, it must be 3. For example, tmp1
             // and tmp2 set, tmp3 null and count 3 makes the second clause true and returns
@@ -488,7 +488,7 @@ namespace caldevo
             // already rejected, and any call that gets past this point has a count of 1, 2 or 3.
             if ((null != tmp1 && null == tmp2 && 1 != count) || (null != tmp1 && null != tmp2 && null == tmp3 && 2 != count) || (null != tmp1 && null != tmp2 && null != tmp3 && 3 != count))
             {
-                return zkfverrdef.ZKFV_ERR_INVALID_PARAM;
+                return zkfverrdef.MIMERA_ERR_INVALID_PARAM;
             }
             // cbRegTmp is ref: it carries the allocated size in and the merged template's size
             // out. That returned size, not regTmp.Length, is the length to use when the merged
@@ -518,7 +518,7 @@ namespace caldevo
         {
             // A zero handle returns invalid-handle, so passing the result of a failed DBInit here
             // never reaches the library.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // The wrappers compare handles only with IntPtr.Zero. A handle freed here stays
             // non-zero in the caller's variable and would still pass the checks in later store
             // calls.
@@ -534,10 +534,10 @@ namespace caldevo
         public static int DBCount(IntPtr dbHandle, int type)
         {
             // A zero store handle is rejected before the type is checked.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // Accepts only 0 and 1. The value 2, which the import's documentation lists as hybrid,
             // returns invalid-param here.
-            if (0 != type && 1 != type) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (0 != type && 1 != type) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // The library's count and its failure values share this one int, and both are
             // forwarded as they come.
             return ZKFingerVein_DBCount(dbHandle, type);
@@ -557,15 +557,15 @@ namespace caldevo
         public static int DBAddEx(IntPtr dbHandle, int type, Byte[] fvid, Byte[] tmp1, Byte[] tmp2, Byte[] tmp3, int count)
         {
             // A zero store handle is rejected before any argument is examined.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // fvid receives the new entry's number, so it must be non-null, though its length is
             // not checked. count must lie between 1 and 3, and type must be 0 or 1.
-            if (null == fvid || null == tmp1 || 0 >= count || 3 < count || (0 != type && 1 != type)) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == fvid || null == tmp1 || 0 >= count || 3 < count || (0 != type && 1 != type)) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // Same presence rule as MergeFPEx: tmp1 alone needs count 1, tmp1 and tmp2 need 2, and
             // all three need 3. For example, three templates with count 2 fail the third clause.
             if ((null != tmp1 && null == tmp2 && 1 != count) || (null != tmp1 && null != tmp2 && null == tmp3 && 2 != count) || (null != tmp1 && null != tmp2 && null != tmp3 && 3 != count))
             {
-                return zkfverrdef.ZKFV_ERR_INVALID_PARAM;
+                return zkfverrdef.MIMERA_ERR_INVALID_PARAM;
             }
             // No template lengths are passed: only the handle, the type, the id buffer, the three
             // arrays and the count reach the library.
@@ -582,10 +582,10 @@ namespace caldevo
         public static int DBDel(IntPtr dbHandle, int type, Byte[] fid)
         {
             // A zero store handle is rejected before fid is examined.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // fid must be non-null and type must be 0 or 1. Its contents and length are not
             // examined here; it carries the number an earlier DBAddEx wrote into its fvid buffer.
-            if (null == fid ||( 0 != type && 1 != type)) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == fid ||( 0 != type && 1 != type)) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             return ZKFingerVein_DBDel(dbHandle, type, fid);
         }
 
@@ -598,10 +598,10 @@ namespace caldevo
         public static int DBClear(IntPtr dbHandle, int type)
         {
             // A zero store handle is rejected before the type is checked.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // Only types 0 and 1 can be cleared, one per call, so clearing both kinds takes two
             // calls, one with each value.
-            if (0 != type && 1 != type) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (0 != type && 1 != type) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             return ZKFingerVein_DBClear(dbHandle, type);
         }
 
@@ -619,10 +619,10 @@ namespace caldevo
         public static int DBIdentify(IntPtr dbHandle, int type, Byte[] verTemplate, int cbVerTemplate, Byte[] id, ref int score)
         {
             // A zero store handle is rejected before the template is examined.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // The template, the id buffer and a positive length are required, and type must be 0
             // or 1. score needs no check because a ref int cannot be null.
-            if (null == verTemplate || null == id || 0 >= cbVerTemplate || (0 != type && 1 != type)) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == verTemplate || null == id || 0 >= cbVerTemplate || (0 != type && 1 != type)) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // On success the library fills id with the matched entry's number and score with its
             // score. Neither id.Length nor cbVerTemplate is compared with anything before the
             // call.
@@ -645,11 +645,11 @@ namespace caldevo
         public static int DBHybridIdentify(IntPtr dbHandle, int mode, Byte[] verFPTemplate, int cbVerFPTemplate, Byte[] verFVTemplate, int cbVerFVTemplate, Byte[] id, ref int score)
         {
             // A zero store handle is rejected before the templates are examined.
-            if (IntPtr.Zero == dbHandle) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == dbHandle) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             // Both the fingerprint and vein templates are required, with positive lengths,
             // whatever the mode. So a mode 0 or 1 search still needs both arrays, and mode itself
             // must be 0, 1 or 2.
-            if (null == verFPTemplate || null == verFVTemplate || null == id || 0 >= cbVerFPTemplate || 0 >= cbVerFVTemplate || (0 != mode && 1 != mode && 2 != mode)) { return zkfverrdef.ZKFV_ERR_INVALID_PARAM; }
+            if (null == verFPTemplate || null == verFVTemplate || null == id || 0 >= cbVerFPTemplate || 0 >= cbVerFVTemplate || (0 != mode && 1 != mode && 2 != mode)) { return zkfverrdef.MIMERA_ERR_INVALID_PARAM; }
             // id and score are filled by the library as in DBIdentify; the wrapper only forwards
             // them.
             return ZKFingerVein_DBHybridIdentify(dbHandle, mode, verFPTemplate, cbVerFPTemplate, verFVTemplate, cbVerFVTemplate, id, ref score);
@@ -666,7 +666,7 @@ namespace caldevo
         {
             // Only the handle is checked. code and value are passed as given, so a code the
             // library does not recognise is left for the library to reject.
-            if (IntPtr.Zero == hDBCache) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == hDBCache) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             return ZKFingerVein_SetThreshold(hDBCache, code, value);
         }
 
@@ -681,7 +681,7 @@ namespace caldevo
         {
             // Same handle-only check as SetThreshold. value is ref, so the library writes the
             // current setting into the caller's variable.
-            if (IntPtr.Zero == hDBCache) { return zkfverrdef.ZKFV_ERR_INVALID_HANDLE; }
+            if (IntPtr.Zero == hDBCache) { return zkfverrdef.MIMERA_ERR_INVALID_HANDLE; }
             return ZKFingerVein_GetThreshold(hDBCache, code, ref value);
         }
 
