@@ -410,7 +410,7 @@ int ZKFingerVein_DBHybridIdentify(void *dbHandle, int mode, unsigned char *verFP
     if (mode == 0) return ZKFingerVein_DBIdentify(dbHandle, 0, verFPTemplate, cbVerFPTemplate, id, scoreOut);
     if (mode == 1) return ZKFingerVein_DBIdentify(dbHandle, 1, verFVTemplate, cbVerFVTemplate, id, scoreOut);
     store *s;
-    int ret = open_store(dbHandle, mode == 2 ? 0 : mode, &s), top = -1, found = 0;
+    int ret = open_store(dbHandle, mode == 2 ? 0 : -1, &s), top = -1, found = 0;
     if (ret != ERR_OK) return ret;
     if (!verFPTemplate || !verFVTemplate || !id || !scoreOut || cbVerFPTemplate < TEMPLATE_SIZE ||
         cbVerFVTemplate < TEMPLATE_SIZE)
