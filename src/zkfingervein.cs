@@ -10,7 +10,6 @@
  * own result unchanged.
  */
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace caldevo
@@ -361,9 +360,7 @@ namespace caldevo
             // A byte array is marshalled as a pointer to its first element, so the library reads
             // the caller's bytes in place. A null array would reach it as a null pointer, but that
             // case has already been rejected above.
-            int iRet = ZKFingerVein_SetParameter(devHandle, nParamCode, paramValue, cbParamValue);
-           
-            return iRet;
+            return ZKFingerVein_SetParameter(devHandle, nParamCode, paramValue, cbParamValue);
         }
 
         /// <summary>
@@ -506,7 +503,7 @@ namespace caldevo
             // Unlike the store wrappers, this one forwards devHandle without a zero check.
             // IntPtr.Zero is the failure value for the returned store handle, and the store
             // wrappers below test for it before each native call.
-            return ZKFingerVein_DBInit(devHandle); ;
+            return ZKFingerVein_DBInit(devHandle);
         }
 
         /// <summary>
