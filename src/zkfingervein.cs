@@ -139,7 +139,7 @@ namespace caldevo
         /// <param name="cbVerTemplate"> 验证模板长度; The size of the verification template</param>
         /// <returns>若大于0表示成功，否则为错误码; greater than 0 the verification success, otherwise the error code is returned, including the validation fail</returns>
         [DllImport(__strDllDir__, EntryPoint = "ZKFingerVein_Verify")]
-        private static extern int ZKFingerVein_Verify(System.IntPtr dbHandle, int type, Byte[] regTemplate, int cbRegTemplate, Byte[] verTemplate, int cbVerTemplate);
+        private static extern int ZKFingerVein_Verify(System.IntPtr devHandle, int type, Byte[] regTemplate, int cbRegTemplate, Byte[] verTemplate, int cbVerTemplate);
         
         /// <summary>
         /// 免压手指合并模板 (EX接口可支持指垭合并)  The templates are combined to generate a new tem latefrom the first template that was input
@@ -153,7 +153,7 @@ namespace caldevo
         /// <param name="cbRegTmp">[in/out] [in]注册模板分配的空间大小  [out]返回合并后的注册模板; [in] The space allocated for the registration template [out] to return the merged registration template</param>
         /// <returns>若大于0表示成功，否则为错误码; For debugging purposes, see zkfvapi.log. Greater than 0 indicates correct result. For wrong error codes, please see the error code description</returns>
         [DllImport(__strDllDir__, EntryPoint = "ZKFingerVein_MergeFPEx")]
-        private static extern int ZKFingerVein_MergeFPEx(System.IntPtr dbHandle, Byte[] tmp1, Byte[] tmp2, Byte[] tmp3, int count, Byte[] regTmp, ref int cbRegTmp); 
+        private static extern int ZKFingerVein_MergeFPEx(System.IntPtr devHandle, Byte[] tmp1, Byte[] tmp2, Byte[] tmp3, int count, Byte[] regTmp, ref int cbRegTmp); 
 
         /// <summary>
         ///  初始化DB数据库; Initialize the data cache
